@@ -9,6 +9,7 @@ using EnvDTE80;
 using Microsoft.VisualStudio.Shell;
 using Microsoft.VisualStudio.Shell.Interop;
 using Microsoft.Win32;
+using Process = System.Diagnostics.Process;
 
 namespace ValsaZo.LantaVan
 {
