@@ -7,6 +7,7 @@ using System.Diagnostics.CodeAnalysis;
 #endif
 using System.IO;
 using System.Runtime.InteropServices;
+using System.Threading.Tasks;
 
 namespace ValsaZo.LantaVan {
   public static class FileTools {
@@ -83,15 +84,23 @@ namespace ValsaZo.LantaVan {
         P.StartInfo.CreateNoWindow = true;
         P.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
         P.StartInfo.UseShellExecute = false;
-        P.StartInfo.RedirectStandardError = true;
-        P.StartInfo.RedirectStandardOutput = true;
+        // Output is redirected only when it is read, so a program that is not waited for
+        // never blocks on a full pipe.
+        P.StartInfo.RedirectStandardError = WaitUntilExit;
+        P.StartInfo.RedirectStandardOutput = WaitUntilExit;
         P.Start();
         if (WaitUntilExit) {
+          Task<string> StdErrorReader;
+
+          // Standard error is read alongside standard output, so neither pipe fills while the
+          // other is read to its end.
+          StdErrorReader = P.StandardError.ReadToEndAsync();
           StdOut = P.StandardOutput.ReadToEnd();
-          StdError = P.StandardError.ReadToEnd();
+          StdError = StdErrorReader.Result;
           P.WaitForExit();
           Result = P.ExitCode;
         } // if
+        P.Dispose();
       } // try
       catch (Exception Cause) {
         throw new Exception("Failed to run the program \"" + FileName + " " + CommandLine + "\"", Cause);

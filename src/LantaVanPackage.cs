@@ -167,14 +167,15 @@ namespace ValsaZo.LantaVan
                 P.StartInfo.Arguments = CommandLine;
                 P.StartInfo.CreateNoWindow = true;
                 P.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
-                // Shell execute is off because output redirection requires it; the tool starts
-                // with no window and the package does not wait for it.
+                // Shell execute is off so that the tool starts with no window. The package does not
+                // wait for it, so its output is not redirected into pipes that nothing reads.
                 P.StartInfo.UseShellExecute = false;
-                P.StartInfo.RedirectStandardError = true;
-                P.StartInfo.RedirectStandardOutput = true;
+                P.StartInfo.RedirectStandardError = false;
+                P.StartInfo.RedirectStandardOutput = false;
                 // Exit code and output are never read, so failures inside the tool go unreported
                 // here.
                 P.Start();
+                P.Dispose();
             }
         }
 
