@@ -91,12 +91,12 @@ namespace ValsaZo.LantaVan
             }
         }
 
-    #endregion
+        #endregion
 
-    /////////////////////////////////////////////////////////////////////////////
-    // Menu Item Callbacks
+        /////////////////////////////////////////////////////////////////////////////
+        // Menu Item Callbacks
 
-    private void ToolsMenuActiveBackupCommandCallback(object sender, EventArgs e) {
+        private void ToolsMenuActiveBackupCommandCallback(object sender, EventArgs e) {
             // Opens the backup tool's main window instead of passing any files.
             RunTORTALIXActiveBackupCmd("-ShowMainWindow");
         }
